@@ -33,7 +33,7 @@ public static class MainScene {
 	}
 
 	/// <summary>A ship part: a body, the drag and connect joints and one solid circle.</summary>
-	static ShipComp Part (string name, GameObject parent = null, float x = 0, float y = 0, int worth = 0, float maxDamage = 300) {
+	static ShipComp Part (string name, GameObject parent = null, float x = 0, float y = 0, int worth = 0, float maxDamage = 400) {
 		var go = Make (name, parent, x, y);
 		Body (go, 1);
 		go.AddComponent<TargetJoint2D> ();
@@ -47,7 +47,7 @@ public static class MainScene {
 	}
 
 	static GameObject Cargo (string name, int worth) {
-		var comp = Part (name, null, 0, 0, worth, 100);
+		var comp = Part (name, null, 0, 0, worth, 0);
 		comp.isCargo = true;
 		Host.Prefab (comp.gameObject);
 		return comp.gameObject;
@@ -100,8 +100,9 @@ public static class MainScene {
 		scrapCargo = Cargo ("Scrap", 1);
 		preciousCargo = Cargo ("Precious cargo", 8);
 
-		var pirate = Part ("Pirate", null, 0, 0, 0, 150);
+		var pirate = Part ("Pirate", null, 0, 0, 0, 500);
 		pirate.isEnemy = true;
+		pirate.GetComponent<Rigidbody2D> ().mass = 2;
 		pirate.threat = 1;
 		piratePrefab = pirate.gameObject;
 		Make ("Sprite", piratePrefab).AddComponent<SpriteRenderer> ();

@@ -350,11 +350,11 @@ public class Ship : MonoBehaviour {
             jumpPointIntro.text = "Jump with your nebulous in your mind-grasp!\n\nLike holding in a fart reaaal bad.\n\nThats what poppa always says!";
         } else if (numberJumps == 1) {
             jumpPointIntro.text = "When I return home in one month, I will be rich!";
-        }  else if (numberJumps == 1) {
+        }  else if (numberJumps == 2) {
             jumpPointIntro.text = "My momma and pop will be soooo proud!\nThey'll be all gassy and puffy and stuff!";
-        } else if (numberJumps == 2) {
-            jumpPointIntro.text = "Pffff, my sisters said that this was too tough for me.\n\nThey were wrong! I am supertough!";
         } else if (numberJumps == 3) {
+            jumpPointIntro.text = "Pffff, my sisters said that this was too tough for me.\n\nThey were wrong! I am supertough!";
+        } else if (numberJumps == 4) {
             jumpPointIntro.text = "It is kinda scary out here a bit.\n\nNo NO.\n\nI AM A STRONG BLOB.";
         } else {
             jumpPointIntro.text = "Jumpy McJumperton is what they should call me!";

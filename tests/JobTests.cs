@@ -36,13 +36,26 @@ public class JobTests : IDisposable {
 		return Object.FindObjectsOfType<ShipComp> ().First (c => c.textName == name);
 	}
 
-	/// <summary>Buys the thruster part and puts it on block (1, 0), where it fits by touch.</summary>
+	static ShipComp Cargo (Dock dock) {
+		return dock.GetComponentsInChildren<ShipComp> ().First (c => c.isCargo);
+	}
+
+	static Vector3 Zone (Dock dock) {
+		return dock.transform.TransformPoint (dock.GetComponent<CircleCollider2D> ().offset);
+	}
+
+	/// <summary>Brings a part onto a block and runs the frames in which a touch fits it.</summary>
+	ShipComp Put (ShipComp part, float x, float y) {
+		part.transform.position = ship.blobBlocks [new Vector2 (x, y)].transform.position;
+		Play ("wait 0.04");
+		return part;
+	}
+
+	/// <summary>Buys the thruster part and fits it on block (1, 0).</summary>
 	ShipComp FitThruster () {
 		var thruster = Part ("Thruster");
 		thruster.isBought = true;
-		thruster.transform.position = ship.blobBlocks [Vector2.right].transform.position;
-		Play ("wait 0.04");
-		Assert.Same (ship, thruster.ship);
+		Assert.Same (ship, Put (thruster, 1, 0).ship);
 		return thruster;
 	}
 
@@ -55,6 +68,20 @@ public class JobTests : IDisposable {
 		Assert.Equal ((1, 31f), (ship.credits, ship.days));
 		Assert.True (ship.optionsWindow.activeSelf);
 		Assert.False (ship.playWindows.activeSelf);
+	}
+
+	[Fact]
+	public void TouchFitsBoughtPartsAndCargoButNeverUnboughtOnes () {
+		Play ("wait 1");
+		var gas = Put (Part ("Gas bag"), -1, 0);
+		Assert.Null (gas.ship);
+		gas.isBought = true;
+		Play ("wait 0.04");
+		Assert.Same (ship, gas.ship);
+		Assert.Same (ship, Put (Cargo (ship.phaseList [0].GetComponent<Dock> ()), 0, -1).ship);
+		var flame = FitThruster ().GetComponentInChildren<ParticleSystem> ();
+		Assert.Equal ((1, 4f, 8), (ship.thrust, ship.speed, ship.nebulous));
+		Assert.True (flame.emission.enabled);
 	}
 
 	[Fact]
@@ -91,6 +118,109 @@ public class JobTests : IDisposable {
 		ship.FastForward ();
 		Assert.Equal ((4, -1), (ship.currentPhase, ship.jumpDirection));
 		Assert.False (ship.isJumping);
+	}
+
+	[Fact]
+	public void JumpFliesToTheNextPointSpendingDaysOnTheWay () {
+		FitThruster ();
+		Play ("click Start", "click Jump");
+		Assert.StartsWith ("Jump with your nebulous", ship.jumpPointIntro.text);
+		Play ("wait 5");
+		Assert.InRange (ship.days, 29.01f, 30.99f);
+		Assert.Equal (0, ship.currentPhase);
+		Play ("wait 20");
+		Assert.Equal ((1, 1, 29f), (ship.currentPhase, ship.numberJumps, ship.days));
+		Assert.InRange (ship.transform.position.x, 595, 605);
+		Assert.StartsWith ("Pirates lurk here", ship.jumpPointIntro.text);
+		ship.Jump ();
+		Assert.StartsWith ("When I return home", ship.jumpPointIntro.text);
+		ship.FastForward ();
+		ship.Jump ();
+		Assert.StartsWith ("My momma and pop", ship.jumpPointIntro.text);
+		ship.FastForward ();
+		ship.Jump ();
+		Assert.StartsWith ("Pffff, my sisters", ship.jumpPointIntro.text);
+	}
+
+	[Fact]
+	public void PiratesTakePartsOffTheShipAndFlyOffWithThem () {
+		FitThruster ();
+		var gas = Part ("Gas bag");
+		gas.isBought = true;
+		Put (gas, -1, 0);
+		var parts = ship.shipComps.ToList ();
+		Play ("click Start", "click Jump", "click Forward");
+		var phase = ship.phaseList [1].GetComponent<Phase> ();
+		var pirates = phase.GetComponentsInChildren<PirateDriver> ();
+		Assert.Equal (2, pirates.Length);
+		for (int frame = 0; frame < 6000 && pirates.All (p => p); frame++) {
+			Host.Frame ();
+			Assert.Equal (pirates.All (p => !p), phase.AllowJump ());
+		}
+		Assert.Contains (pirates, p => !p && parts.Contains (p.targetComp) && !p.targetComp);
+	}
+
+	[Fact]
+	public void DocksBuyCargoFromElsewhereAndBoughtPartsForHalf () {
+		var home = ship.phaseList [0].GetComponent<Dock> ();
+		var cargo = Cargo (home);
+		int worth = cargo.worth;
+		cargo.transform.position = Zone (home);
+		Assert.Contains ("sound: no", Play ("wait 0.04"));
+		Assert.True (cargo);
+		var gas = Part ("Gas bag");
+		gas.isBought = true;
+		gas.transform.position = Zone (home);
+		Assert.Contains ("sound: sell", Play ("wait 0.04"));
+		Assert.Equal (1 + 2, ship.credits);
+		FitThruster ();
+		Put (cargo, 0, -1);
+		ship.Jump ();
+		ship.FastForward ();
+		ship.Jump ();
+		ship.FastForward ();
+		var market = ship.phaseList [2].GetComponent<Dock> ();
+		cargo.transform.position = Zone (market);
+		Assert.Contains ("sound: sell", Play ("wait 0.04"));
+		Assert.Equal (3 + worth, ship.credits);
+		Assert.False (cargo);
+	}
+
+	[Fact]
+	public void HardHitsDamagePartsAndWreckThemPastMaxDamage () {
+		Play ("wait 20");
+		var thruster = FitThruster ();
+		var cargo = Object.FindObjectsOfType<ShipComp> ().Where (c => c.isCargo).ToArray ();
+		Launch (cargo [0], thruster, 50);
+		Assert.InRange (thruster.damage, 95, 105);
+		Assert.Same (ship, thruster.ship);
+		string heard = Launch (cargo [1], thruster, 200);
+		Assert.False (thruster);
+		Assert.Contains ("sound: explosion", heard);
+		var emitter = Object.FindObjectsOfType<DestroyEmitter> ().Single ();
+		Play ("wait 2.1");
+		Assert.False (emitter.smoke.isPlaying);
+		Assert.True (emitter);
+		Play ("wait 6");
+		Assert.False (emitter);
+	}
+
+	/// <summary>Sends a part into another from 9 units off; each side counts the hit.</summary>
+	string Launch (ShipComp part, ShipComp at, float speed) {
+		part.transform.position = at.transform.position + new Vector3 (-9, 0, 0);
+		part.body.velocity = at.body.velocity + new Vector2 (speed, 0);
+		return Play ("wait 0.04");
+	}
+
+	[Fact]
+	public void APartPulledFarOffItsRingLeavesTheShip () {
+		var thruster = FitThruster ();
+		thruster.transform.position += new Vector3 (0, 10, 0);
+		Play ("wait 0.02");
+		Assert.Same (ship, thruster.ship);
+		thruster.transform.position += new Vector3 (0, 40, 0);
+		Play ("wait 0.02");
+		Assert.Null (thruster.ship);
 	}
 
 	[Fact]
