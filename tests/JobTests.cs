@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -46,9 +47,15 @@ public class JobTests : IDisposable {
 
 	/// <summary>Brings a part onto a block and runs the frames in which a touch fits it.</summary>
 	ShipComp Put (ShipComp part, float x, float y) {
-		part.transform.position = ship.blobBlocks [new Vector2 (x, y)].transform.position;
+		part.transform.position = (Vector2)ship.blobBlocks [new Vector2 (x, y)].transform.position;
 		Play ("wait 0.04");
 		return part;
+	}
+
+	/// <summary>The command that moves the pointer onto a thing, or beside it.</summary>
+	static string Mouse (Component c, float dx = 0, float dy = 0) {
+		var p = Camera.main.WorldToScreenPoint (c.transform.position + new Vector3 (dx, dy, 0));
+		return "mouse " + p.x + " " + p.y;
 	}
 
 	/// <summary>Buys the thruster part and fits it on block (1, 0).</summary>
@@ -82,6 +89,104 @@ public class JobTests : IDisposable {
 		var flame = FitThruster ().GetComponentInChildren<ParticleSystem> ();
 		Assert.Equal ((1, 4f, 8), (ship.thrust, ship.speed, ship.nebulous));
 		Assert.True (flame.emission.enabled);
+	}
+
+	[Fact]
+	public void PressBuysAPartWhenCreditsCoverItElseDenies () {
+		var gas = Part ("Gas bag");
+		Assert.Contains ("sound: deny", Play (Mouse (gas), "down left", "up left"));
+		Assert.False (gas.isBought);
+		var thruster = Part ("Thruster");
+		Assert.Contains ("sound: buy", Play (Mouse (thruster), "down left", "up left"));
+		Assert.True (thruster.isBought);
+		Assert.Equal (0, ship.credits);
+		Assert.Same (thruster, SelectCircle.inst.focus);
+		Play ("down left", "up left");
+		Assert.Null (SelectCircle.inst.focus);
+	}
+
+	[Fact]
+	public void DraggingABoughtPartOntoAFreeBlockFitsItAndDraggingItOffFreesIt () {
+		Play ("wait 20");
+		var thruster = Part ("Thruster");
+		var block = ship.blobBlocks [Vector2.left];
+		Play (Mouse (thruster), "down left", Mouse (thruster, 1), Mouse (block), "wait 2", "up left");
+		Assert.Same (block, thruster.blobBlock);
+		Assert.Equal (1, ship.thrust);
+		Play (Mouse (thruster), "down left", Mouse (thruster, 1), "mouse 300 450", "wait 2", "up left");
+		Assert.Null (thruster.ship);
+		Assert.Equal (0, ship.thrust);
+	}
+
+	[Fact]
+	public void RightDraggingAGasPartBesideTheHullGrowsBlocksUpToNebulous () {
+		Play ("wait 20");
+		var gas = Part ("Gas bag");
+		gas.isBought = true;
+		Put (gas, -1, 0);
+		Play (Mouse (gas), "down right", Mouse (gas, 1), Mouse (ship, 30), Mouse (ship, -20), Mouse (ship, 40), "up right");
+		Assert.Equal (8, ship.blobBlocks.Count);
+		Assert.True (ship.blobBlocks.ContainsKey (new Vector2 (3, 0)) && ship.blobBlocks.ContainsKey (new Vector2 (-2, 0)));
+	}
+
+	[Fact]
+	public void RightDraggingAPartTurnsItAwayFromThePointer () {
+		var thruster = FitThruster ();
+		Play (Mouse (thruster), "down right", Mouse (thruster, 0, 1), Mouse (thruster, 0, 30));
+		Assert.InRange (thruster.transform.right.y, -1.01f, -0.99f);
+	}
+
+	[Fact]
+	public void RightDraggingABlockTearsItOffAndFreesItsPart () {
+		Play ("wait 20");
+		var thruster = FitThruster ();
+		var block = thruster.blobBlock;
+		Play (Mouse (block, 0, -4.5f), "down right", Mouse (block, 0, -4));
+		Assert.DoesNotContain (block, ship.blobBlocks.Values);
+		Assert.Null (thruster.ship);
+		Play ("up right", "wait 2.9");
+		Assert.True (block);
+		Play ("wait 0.2");
+		Assert.False (block);
+	}
+
+	[Fact]
+	public void HoverShowsAPartsStatsAndAClickKeepsThem () {
+		var info = InfoWindow.inst;
+		var circle = SelectCircle.inst;
+		var thruster = Part ("Thruster");
+		Play (Mouse (thruster));
+		string shown = Play ("show");
+		Assert.Contains ("text Title: Thruster\ntext Worth label: Worth\ntext Worth value: $ 1\ntext Mass label: Mass\ntext Mass value: 1\ntext Thrust label: Thrust\ntext Thrust value: 1\nbutton", shown);
+		Assert.Equal (95, info.GetComponent<RectTransform> ().sizeDelta.y);
+		Assert.Equal ((circle.focusColor, Input.mousePosition), (circle.GetComponent<Image> ().color, circle.transform.position));
+		Play ("mouse 700 500");
+		Assert.False (info.gameObject.activeSelf);
+		Assert.Equal (circle.normalColor, circle.GetComponent<Image> ().color);
+		Play ("down left");
+		Assert.Equal (circle.focusColor, circle.GetComponent<Image> ().color);
+		Play ("up left", Mouse (thruster), "down left", "up left", "mouse 700 500");
+		Assert.True (info.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheEyeWatchesThePointerAndShutsWhileAButtonIsHeld () {
+		Play ("wait 20");
+		var eye = ship.blobBlocks [Vector2.zero].connectedShipComp;
+		var lid = eye.GetComponentInChildren<EyeBallLid> ().GetComponent<SpriteRenderer> ();
+		Play (Mouse (eye, 100));
+		Assert.InRange (lid.transform.right.x, -1.01f, -0.99f);
+		var pupil = eye.GetComponentInChildren<EyeBallPupil> ().transform.position - eye.transform.position;
+		Assert.InRange (pupil.x, 2 * eye.transform.localScale.x - 0.01f, 2 * eye.transform.localScale.x + 0.01f);
+		Assert.InRange (pupil.y, -0.01f, 0.01f);
+		Assert.False (lid.enabled);
+		var block = eye.blobBlock.transform;
+		var before = block.position;
+		Play ("down left");
+		Assert.True (lid.enabled);
+		Assert.NotEqual (before, block.position);
+		Play ("up left");
+		Assert.False (lid.enabled);
 	}
 
 	[Fact]
