@@ -308,6 +308,9 @@ public class JobTests : IDisposable {
 		Assert.True (emitter);
 		Play ("wait 6");
 		Assert.False (emitter);
+		var eye = ship.blobBlocks [Vector2.zero].connectedShipComp;
+		Launch (cargo [2], eye, 200);
+		Assert.Same (ship, eye.ship);
 	}
 
 	/// <summary>Sends a part into another from 9 units off; each side counts the hit.</summary>

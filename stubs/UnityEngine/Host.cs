@@ -133,7 +133,7 @@ namespace UnityEngine {
 		/// <summary>A message to every behaviour on one object, such as OnTriggerEnter2D.</summary>
 		internal static void Send (GameObject g, string message, params object[] args) {
 			foreach (var m in g.components.OfType<MonoBehaviour> ().ToList ()) {
-				if (m.awoken) {
+				if (m.awoken && m.enabled) {
 					Call (m, message, args);
 				}
 			}
