@@ -33,7 +33,7 @@ public static class MainScene {
 	}
 
 	/// <summary>A ship part: a body, the drag and connect joints and one solid circle.</summary>
-	static ShipComp Part (string name, GameObject parent = null, float x = 0, float y = 0, int worth = 0, float maxDamage = 400) {
+	static ShipComp Part (string name, GameObject parent = null, float x = 0, float y = 0, int worth = 0, float maxDamage = 1000) {
 		var go = Make (name, parent, x, y);
 		Body (go, 1);
 		go.AddComponent<TargetJoint2D> ();

@@ -299,7 +299,7 @@ public class JobTests : IDisposable {
 		Launch (cargo [0], thruster, 50);
 		Assert.InRange (thruster.damage, 95, 105);
 		Assert.Same (ship, thruster.ship);
-		string heard = Launch (cargo [1], thruster, 200);
+		string heard = Launch (cargo [1], thruster, 600);
 		Assert.False (thruster);
 		Assert.Contains ("sound: explosion", heard);
 		var emitter = Object.FindObjectsOfType<DestroyEmitter> ().Single ();
