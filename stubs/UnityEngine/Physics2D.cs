@@ -121,13 +121,14 @@ namespace UnityEngine {
 				b.velocity *= 1 / (1 + b.drag * dt);
 				b.transform.position = to + (Vector3)(b.velocity * dt);
 			}
-			var colliders = Object.FindObjectsOfType<Collider2D> ().Where (c => c.enabled).OrderBy (c => c.id).ToArray ();
+			var colliders = Object.FindObjectsOfType<Collider2D> ().Where (c => c.enabled).OrderBy (c => c.id)
+				.Select (c => (c, body: c.body, centre: c.centre, reach: c.reach)).ToArray ();
 			var now = new HashSet<(Collider2D, Collider2D)> ();
 			for (int i = 0; i < colliders.Length; i++) {
 				for (int j = i + 1; j < colliders.Length; j++) {
-					Collider2D a = colliders [i], c = colliders [j];
-					Rigidbody2D ab = a.body, cb = c.body;
-					if (ab == cb || (a.centre - c.centre).magnitude >= a.reach + c.reach) {
+					var (a, ab, aCentre, aReach) = colliders [i];
+					var (c, cb, cCentre, cReach) = colliders [j];
+					if (ab == cb || (aCentre - cCentre).magnitude >= aReach + cReach) {
 						continue;
 					}
 					bool fresh = now.Add ((a, c)) && !touching.Contains ((a, c));
