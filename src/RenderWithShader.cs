@@ -21,4 +21,9 @@ public class RenderWithShader : MonoBehaviour
         Graphics.Blit(source, destination, material);
     }
 
+    private void OnDestroy()
+    {
+        DestroyImmediate(material);
+    }
+
 }

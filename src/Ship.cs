@@ -151,11 +151,11 @@ public class Ship : MonoBehaviour {
 			comp.blobBlock.ship.RemoveComp (comp);
 		}
 		// Each collider offset must land on an existing block; if one is missing the part is
-		// returned unfitted, but blocks already visited keep their link to it.
+		// returned unfitted, and no block is linked to it.
+		if (comp.colliders.Keys.Any (k => !blobBlocks.ContainsKey (pos + k))) {
+			return comp;
+		}
 		foreach (Vector2 k in comp.colliders.Keys ) {
-			if (!blobBlocks.ContainsKey (pos + k)) {
-				return comp;
-			}
 			BlobBlock otherBlock = blobBlocks [pos + k];
 
 			otherBlock.connectedShipComp = comp;

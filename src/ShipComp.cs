@@ -43,6 +43,7 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public Collision2D lastCollision;
     public float lastCollisionPlayTime;
+    public float lastCollisionTime;
     public bool doQuietDestroy;
 
 	public float dragForce = 2000;
@@ -69,7 +70,7 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 			// positions.
 			var offset = collider.transform == transform ? Vector2.zero : (Vector2)(collider.transform.position - transform.position);
 			// Collider offsets are expected to be whole grid cells of 10 units; others only log.
-			if (offset / 10 != new Vector2 (Mathf.Round (offset.x), Mathf.Round (offset.y))) {
+			if (offset / 10 != new Vector2 (Mathf.Round (offset.x / 10), Mathf.Round (offset.y / 10))) {
 				Debug.Log ("Incorrect collider: ");
 				Debug.Log (collider);
 			}
@@ -141,7 +142,7 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 			if (!isBought && !isCargo) {
 				return;
 			}
-			dragJoint.anchor = transform.position - Camera.main.ScreenToWorldPoint (Input.mousePosition);
+			dragJoint.anchor = transform.InverseTransformPoint (Camera.main.ScreenToWorldPoint (Input.mousePosition));
 			dragJoint.enabled = true;
 
 			// Dragging a fitted part detaches it from the ship first.
@@ -202,10 +203,12 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
 
     public void DoDamage (float amount) {
+        // Only the hit that first takes the part past maxDamage wrecks it.
+        bool wasWhole = damage <= maxDamage;
         this.damage += amount;
         
         // A maxDamage of zero or below makes the part indestructible.
-        if (maxDamage > 0 && damage > maxDamage) {
+        if (maxDamage > 0 && wasWhole && damage > maxDamage) {
             if (ship) {
                 ship.RemoveComp (this);
             }
@@ -221,6 +224,7 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             this.DoDamage (coll.relativeVelocity.magnitude);
             otherShipComp.DoDamage (coll.relativeVelocity.magnitude);
             lastCollision = coll;
+            lastCollisionTime = Time.time;
             // Sound is throttled to once per 0.1 seconds and skipped when both parts are fitted to
             // ships.
             if (Time.time - lastCollisionPlayTime > 0.1) {
@@ -248,7 +252,7 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         emi.transform.parent = transform.parent;
         // After a collision within the last second, debris flies opposite the impact; otherwise it
         // keeps the part's velocity.
-        if (lastCollision != null && Time.time - lastCollisionPlayTime < 1f) { //Recent collision
+        if (lastCollision != null && Time.time - lastCollisionTime < 1f) { //Recent collision
             emi.GetComponent<Rigidbody2D> ().velocity = lastCollision.relativeVelocity * -1;
         } else {
             emi.GetComponent<Rigidbody2D> ().velocity = body.velocity;

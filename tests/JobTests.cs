@@ -113,7 +113,10 @@ public class JobTests : IDisposable {
 		Play (Mouse (thruster), "down left", Mouse (thruster, 1), Mouse (block), "wait 2", "up left");
 		Assert.Same (block, thruster.blobBlock);
 		Assert.Equal (1, ship.thrust);
-		Play (Mouse (thruster), "down left", Mouse (thruster, 1), "mouse 300 450", "wait 2", "up left");
+		// Grabbed 4 units right of its centre, the part hangs 4 units left of the pointer.
+		Play (Mouse (thruster, 3), "down left", Mouse (thruster, 4), "mouse 300 450", "wait 2");
+		Assert.InRange (Camera.main.WorldToScreenPoint (thruster.transform.position).x, 295, 297);
+		Play ("up left");
 		Assert.Null (thruster.ship);
 		Assert.Equal (0, ship.thrust);
 	}

@@ -80,7 +80,7 @@ namespace UnityEngine {
 			}
 		}
 
-		static void Kill (Object o) {
+		internal static void Kill (Object o) {
 			if (o.destroyed) {
 				return;
 			}

@@ -52,6 +52,12 @@ namespace UnityEngine {
 			}
 		}
 
+		public static void DestroyImmediate (Object obj) {
+			if (!ReferenceEquals (obj, null)) {
+				Host.Kill (obj);
+			}
+		}
+
 		public static T[] FindObjectsOfType<T> () {
 			return Host.objects.Where (g => g.activeInHierarchy).SelectMany (g => g.components.OfType<T> ()).ToArray ();
 		}
