@@ -39,12 +39,12 @@ public class Dock : MonoBehaviour {
             // The int overload gives 1..20. 20 gives precious cargo (5%), 1..6 scrap (30%), the
             // rest normal (65%).
             int rand = Random.Range(1, 21);
-            GameObject gg = normalCargoPrefab;
+            GameObject cargoPrefab = normalCargoPrefab;
             if (rand>19)
-                gg = preciousCargoPrefab;
+                cargoPrefab = preciousCargoPrefab;
             if(rand<7)
-                gg = scrapCargoPrefab;
-            ShipComp comp = Instantiate(gg).GetComponent<ShipComp>();
+                cargoPrefab = scrapCargoPrefab;
+            ShipComp comp = Instantiate(cargoPrefab).GetComponent<ShipComp>();
             comp.transform.parent = transform;
             // Eight slots run from x -150 to -80, 10 apart.
             comp.transform.localPosition = new Vector3(-150 + i * 10, -50, 0);

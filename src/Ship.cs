@@ -128,8 +128,8 @@ public class Ship : MonoBehaviour {
 		b.GetComponent<RelativeJoint2D> ().linearOffset = toPos * -10;
 		b.GetComponent<RelativeJoint2D> ().correctionScale = 0.1f;
 		b.GetComponent<RelativeJoint2D> ().maxForce = 100;
-		var v = b.GetComponentInChildren<ParticleSystem> ().emission;
-		v.enabled = false;
+		var emission = b.GetComponentInChildren<ParticleSystem> ().emission;
+		emission.enabled = false;
 		Destroy (b.gameObject, 3f);
 	}
 

@@ -118,10 +118,10 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	public void Update() {
 		if (doRotate) {
 			// The connection is dropped while rotating so the fixed joint does not fight the turn.
-			var vCon = connectJoint.connectedBody;
+			var connectedBody = connectJoint.connectedBody;
 			connectJoint.connectedBody = null;
 			transform.Rotate (0, 0, (rotateLeft ? 200 : -200) * Time.deltaTime);
-			connectJoint.connectedBody = vCon;
+			connectJoint.connectedBody = connectedBody;
 		}
 
         // A lifeTime of zero or below means the part never expires.
@@ -161,10 +161,10 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 	}
 
 	public void RotateTowards(Vector2 to) {
-		var v0 = connectJoint.connectedBody;
+		var connectedBody = connectJoint.connectedBody;
 		connectJoint.connectedBody = null;
 		transform.right = to;
-		connectJoint.connectedBody = v0;
+		connectJoint.connectedBody = connectedBody;
 	}
 
 	public void OnDrag (PointerEventData eventData) {
@@ -247,15 +247,15 @@ public class ShipComp : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             Destroy (gameObject);
             return;
         }
-        var emi = Instantiate (Ship.inst.destroyEmitterPrefab).GetComponent<DestroyEmitter>();
-        emi.transform.position = transform.position;
-        emi.transform.parent = transform.parent;
+        var emitter = Instantiate (Ship.inst.destroyEmitterPrefab).GetComponent<DestroyEmitter>();
+        emitter.transform.position = transform.position;
+        emitter.transform.parent = transform.parent;
         // After a collision within the last second, debris flies opposite the impact; otherwise it
         // keeps the part's velocity.
         if (lastCollision != null && Time.time - lastCollisionTime < 1f) { //Recent collision
-            emi.GetComponent<Rigidbody2D> ().velocity = lastCollision.relativeVelocity * -1;
+            emitter.GetComponent<Rigidbody2D> ().velocity = lastCollision.relativeVelocity * -1;
         } else {
-            emi.GetComponent<Rigidbody2D> ().velocity = body.velocity;
+            emitter.GetComponent<Rigidbody2D> ().velocity = body.velocity;
         }
         CameraControls.inst.soundEffects.PlayOneShot (Ship.inst.explosionSound);
         Destroy (gameObject);
