@@ -47,8 +47,7 @@ public class BlobBlock : MonoBehaviour
                 // Unbought parts can never attach; cargo can attach without being bought.
                 if (!shipComp.isBought && !shipComp.isCargo)
                     return;
-                Vector2 dif = Vector2.zero;
-                ship.AddComp(blockPos - dif, shipComp);
+                ship.AddComp(blockPos, shipComp);
             }
         }
     }

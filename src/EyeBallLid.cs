@@ -13,10 +13,8 @@ public class EyeBallLid : MonoBehaviour {
         Vector3 mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         mouseWorldPosition.z = transform.position.z;
 
-        Vector3 dif = transform.position - mouseWorldPosition;
-
         // The lid points away from the mouse.
-        transform.right = dif;
+        transform.right = transform.position - mouseWorldPosition;
 
         // The lid shows from any mouse press until release.
         if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))

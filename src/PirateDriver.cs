@@ -72,10 +72,9 @@ public class PirateDriver : MonoBehaviour {
         {
             driveJoint.target = Ship.inst.transform.position + escapePosition;
         }
-        Vector3 dif = myShip.transform.localPosition;
         // Positions are local to the phase. Past 310 while holding, pirate and stolen part are
         // both destroyed; past 500 the pirate goes even empty-handed.
-        if ((dif.magnitude > 310 && grabJoint!=null) || 
+        if ((myShip.transform.localPosition.magnitude > 310 && grabJoint!=null) || 
             (myShip.transform.localPosition.magnitude > 500))
         {
             if (grabJoint != null && targetComp!=null)
