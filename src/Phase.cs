@@ -11,7 +11,7 @@ public class Phase : MonoBehaviour {
     public bool fromTheTop = false;
     public bool fromTheBottom = false;
     
-    [TextAreaAttribute(10, 60)]
+    [TextArea(10, 60)]
     public string introText;
     
     public void Prepare()
