@@ -1,4 +1,4 @@
-// The jobs of the game, each played through the example's scene and commands.
+// What a player does in the game, each played through the example's scene and commands.
 using System;
 using System.IO;
 using System.Linq;
@@ -9,11 +9,11 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
-public class JobTests : IDisposable {
+public class GameTests : IDisposable {
 	readonly StringWriter output = new StringWriter ();
 	Ship ship => Ship.inst;
 
-	public JobTests () {
+	public GameTests () {
 		Console.SetOut (output);
 		Host.quit = false;
 		Time.timeScale = 1;
